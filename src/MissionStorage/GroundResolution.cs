@@ -1,5 +1,4 @@
 using GMap.NET;
-using MavLinkNet.Definitions;
 using System;
 using System.Linq;
 using static torsaFen.MissionStorage.SurveyMissionItem;

@@ -1,10 +1,7 @@
 using System.Windows.Forms;
-using MavLinkNet.Definitions;
 using Newtonsoft.Json;
 using Utilities;
-using DarkUI.Controls;
 using FenvaRa;
-using GDLicenseManager;
 using DarkUI.Docking;
 using System.Management;
 using System.Net.NetworkInformation;

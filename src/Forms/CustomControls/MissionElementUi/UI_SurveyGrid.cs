@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using DarkUI.Controls;
 using Localization;
-using DarkUI.Config;
 using torsaFen.MissionStorage;
 using torsaFen.SeldaTra;
 
@@ -419,7 +417,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 // altitude row.
                 MainView.Mission.ModifyParams(WaypointID, (float)holdParam1Row.Value, (float)holdParam2Row.Value, (float)holdParam3Row.Value, (float)holdParam4Row.Value, true);
                 Utilities.PointLatLngAlt position = new Utilities.PointLatLngAlt(latitudeRow.Value, longitudeRow.Value, altitudeRow.Value);
-                MainView.Mission.ModifyPosition(position);
+                MainView.Mission.ModifyPosition(WaypointID, position);
 
                 applyActionButton.Visible = false;
             };

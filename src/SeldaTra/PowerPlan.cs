@@ -1,0 +1,7 @@
+namespace torsaFen.SeldaTra
+{
+    /// <summary>One of the host's power plans, as IPowerManager lists and switches them.</summary>
+    public class PowerPlan
+    {
+    }
+}
