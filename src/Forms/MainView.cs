@@ -148,7 +148,7 @@ namespace torsaFen.Forms
 
         private void AskLoiterWizard()
         {
-            var dialog = new Form { Text = L.GetResourceValue("Loiter mission wizard"), Width = 420, Height = 190, FormBorderStyle = FormBorderStyle.FixedDialog };
+            var dialog = new Form { Text = L.GetResourceValue("Loiter mission wizard"), Width = 420, Height = 150, FormBorderStyle = FormBorderStyle.FixedDialog };
             var bearing = new SingleRowTextBox(L.GetResourceValue("Takeoff/landing bearing (deg):"), 0, 0, 359, 10);
             var altitude = new SingleRowTextBox(L.GetResourceValue("Loiter altitude (m):"), 100, 35, 1000, 10);
             var clockwise = new SingleRowCheckBox(L.GetResourceValue("Turn:"), L.GetResourceValue("Clockwise"), true);

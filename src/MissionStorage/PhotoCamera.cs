@@ -38,13 +38,17 @@ namespace torsaFen.MissionStorage
             }
         }
 
-        /// <summary>The overlap (%) that images triggerDistance apart give.</summary>
-        public double GetOverlap(double triggerDistance, double groundResHeight) =>
-            groundResHeight > 0 ? Math.Max(0, (1 - triggerDistance / groundResHeight) * 100) : 0;
+        /// <summary>
+        /// The overlap (%) that images triggerDistance apart give, to 4 decimals so that a
+        /// distance rounded to a float gives back its whole percentage.
+        /// </summary>
+        public double GetOverlap(double triggerDistance, double groundResHeight) => Lap(triggerDistance, groundResHeight);
 
         /// <summary>The sidelap (%) that lanes spacing apart give.</summary>
-        public double GetSidelap(double spacing, double groundResWidth) =>
-            groundResWidth > 0 ? Math.Max(0, (1 - spacing / groundResWidth) * 100) : 0;
+        public double GetSidelap(double spacing, double groundResWidth) => Lap(spacing, groundResWidth);
+
+        private static double Lap(double distance, double image) =>
+            image > 0 ? Math.Max(0, Math.Round((1 - distance / image) * 100, 4)) : 0;
     }
 
     /// <summary>The payload presets shipped beside the program in CameraPresets.json.</summary>

@@ -141,7 +141,7 @@ namespace torsaFen.MissionStorage
             var pts = Polygon.Select(ToLocal).ToList();
             var c = pts.Select(p => p[0] * across[0] + p[1] * across[1]).ToList();
             var s = pts.Select(p => p[0] * along[0] + p[1] * along[1]).ToList();
-            int n = Math.Max(1, (int)Math.Ceiling((c.Max() - c.Min()) / Spacing));
+            int n = Math.Max(1, (int)Math.Ceiling(Math.Round((c.Max() - c.Min()) / Spacing, 6)));
             double firstLane = (c.Min() + c.Max()) / 2 - (n - 1) * Spacing / 2;
 
             var lanes = new List<(double Start, double End, double Across)>();

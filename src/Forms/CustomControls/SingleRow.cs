@@ -14,7 +14,7 @@ namespace torsaFen.Forms.CustomControls
         protected SingleRow(string labelText, Control editor)
         {
             Dock = DockStyle.Top;
-            Height = 27;
+            Size = new Size(400, 27);
             label.Text = labelText;
             editor.Dock = DockStyle.Fill;
             Controls.Add(editor);

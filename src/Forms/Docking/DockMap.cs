@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
 using DarkUI.Docking;
@@ -151,7 +152,7 @@ namespace torsaFen.Forms.Docking
             foreach (var fence in mission.Fences)
             {
                 var w = fence.Waypoint;
-                using var pen = new Pen(w.id == 5002 || w.id == 5004 ? Color.OrangeRed : Color.LimeGreen, 2) { DashPattern = fence.active ? new float[] { 1 } : new float[] { 4, 4 } };
+                using var pen = new Pen(w.id == 5002 || w.id == 5004 ? Color.OrangeRed : Color.LimeGreen, 2) { DashStyle = fence.active ? DashStyle.Solid : DashStyle.Dash };
                 if (w.id >= 5003)
                 {
                     float r = Pixels(w.lat, w.lng, w.p1);

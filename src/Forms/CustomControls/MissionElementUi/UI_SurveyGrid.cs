@@ -194,7 +194,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 // are derived back from them.
                 if (sGrid.Camera.Sidelap == (int)surveySidelap.Value && sGrid.Camera.Overlap == (int)surveyOverlap.Value)
                 {
-                    if ((surveyTriggerDistanceRow.Value != sGrid.TrigDist) || (surveySpacingRow.Value != sGrid.Spacing))
+                    if ((surveyTriggerDistanceRow.Value != MainView.UnitsConverter.DistanceToDisplayUnits(sGrid.TrigDist)) || (surveySpacingRow.Value != MainView.UnitsConverter.DistanceToDisplayUnits(sGrid.Spacing)))
                     {
                         sGrid.TrigDist = (float)MainView.UnitsConverter.DistanceToApUnits(surveyTriggerDistanceRow.Value);
                         surveyOverlap.Value = (int)sGrid.Camera.GetOverlap(sGrid.TrigDist, sGrid.GroundRes.GroundResHeight);
@@ -219,21 +219,21 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
 
                 if (sGrid.Camera.Overlap > 0)
                 {
-                    surveyTriggerDistanceRow.Value = (float)sGrid.TrigDist; //Update trigger distance in case it got changed
+                    surveyTriggerDistanceRow.Value = (float)MainView.UnitsConverter.DistanceToDisplayUnits(sGrid.TrigDist); //Update trigger distance in case it got changed
                 }
                 else
                 {
-                    sGrid.TrigDist = surveyTriggerDistanceRow.Value;
+                    sGrid.TrigDist = MainView.UnitsConverter.DistanceToApUnits(surveyTriggerDistanceRow.Value);
                 }
 
                 // Same rule for spacing, driven by sidelap.
                 if (sGrid.Camera.Sidelap > 0)
                 {
-                    surveySpacingRow.Value = (float)sGrid.Spacing; //Update spacing in case it got changed
+                    surveySpacingRow.Value = (float)MainView.UnitsConverter.DistanceToDisplayUnits(sGrid.Spacing); //Update spacing in case it got changed
                 }
                 else
                 {
-                    sGrid.Spacing = surveySpacingRow.Value;
+                    sGrid.Spacing = MainView.UnitsConverter.DistanceToApUnits(surveySpacingRow.Value);
                 }
 
                 sGrid.Update();
@@ -250,10 +250,10 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 surveyAltitudeRange.Value = (float)sGrid.terrain_follow_alt_range_m;
                 surveyAltitude2.Value = (float)sGrid.Altitude2;
                 surveyAngleRow.Value = (float)sGrid.Angle;
-                surveySpacingRow.Value = (float)sGrid.Spacing;
-                surveyTurnaroundDistanceRow.Value = (float)sGrid.Overshoot;
+                surveySpacingRow.Value = (float)MainView.UnitsConverter.DistanceToDisplayUnits(sGrid.Spacing);
+                surveyTurnaroundDistanceRow.Value = (float)MainView.UnitsConverter.DistanceToDisplayUnits(sGrid.Overshoot);
                 surveySeparationRow.Value = sGrid.LaneSeparation;
-                surveyTriggerDistanceRow.Value = (float)sGrid.TrigDist;
+                surveyTriggerDistanceRow.Value = (float)MainView.UnitsConverter.DistanceToDisplayUnits(sGrid.TrigDist);
                 surveySidelap.Value = sGrid.Camera.Sidelap;
                 surveyOverlap.Value = sGrid.Camera.Overlap;
 
@@ -282,8 +282,8 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                     groundSampling.Value = sGrid.GroundRes.GSD_CM.ToString("0.00");
                     groundResHeight.Value = sGrid.GroundRes.GroundResHeight.ToString("0.0");
                     groundResWidth.Value = sGrid.GroundRes.GroundResWidth.ToString("0.0");
-                    surveySpacingRow.Value = (float)sGrid.Spacing;
-                    surveyTriggerDistanceRow.Value = (float)sGrid.TrigDist;
+                    surveySpacingRow.Value = (float)MainView.UnitsConverter.DistanceToDisplayUnits(sGrid.Spacing);
+                    surveyTriggerDistanceRow.Value = (float)MainView.UnitsConverter.DistanceToDisplayUnits(sGrid.TrigDist);
                     sGrid.Update();
 
                     MainView.Mission.ForceMissionUpdate(WaypointID, Mission.Action.Modify);
@@ -301,7 +301,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                     groundSampling.Value = sGrid.GroundRes.GSD_CM.ToString("0.00");
                     groundResHeight.Value = sGrid.GroundRes.GroundResHeight.ToString("0.0");
                     groundResWidth.Value = sGrid.GroundRes.GroundResWidth.ToString("0.0");
-                    surveySpacingRow.Value = (float)sGrid.Spacing;
+                    surveySpacingRow.Value = (float)MainView.UnitsConverter.DistanceToDisplayUnits(sGrid.Spacing);
                     sGrid.Update();
                     MainView.Mission.ForceMissionUpdate(WaypointID, Mission.Action.Modify);
                 }
