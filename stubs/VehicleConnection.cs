@@ -7,7 +7,6 @@ namespace torsaFen.SeldaTra
         public bool IsVehicleArmed { get; set; }
         public double VehicleLatitude { get; set; }
         public double VehicleLongitude { get; set; }
-        public double VehicleAltitude { get; set; }
         public double LoiterRadius { get; set; }
     }
 
@@ -25,13 +24,12 @@ namespace torsaFen.SeldaTra
 
         public void Disconnect() => IsConnected = false;
 
-        /// <summary>Guided go-to: NaN altitude keeps the current one.</summary>
-        public void GoTo(double lat, double lng, float alt, float radius)
+        /// <summary>Guided go-to: the vehicle flies to lat, lng and loiters there at radius.</summary>
+        public void GoTo(double lat, double lng, float radius)
         {
             if (!IsConnected) return;
             CurrentState.VehicleLatitude = lat;
             CurrentState.VehicleLongitude = lng;
-            if (!float.IsNaN(alt)) CurrentState.VehicleAltitude = alt;
             CurrentState.LoiterRadius = radius;
         }
     }

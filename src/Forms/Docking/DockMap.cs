@@ -127,13 +127,13 @@ namespace torsaFen.Forms.Docking
 
         /// <summary>
         /// Sends the connected vehicle to target to loiter there; useDefaultRadius loiters at the
-        /// default radius instead of radius. A NaN altitude keeps the vehicle's own.
+        /// default radius instead of radius. The vehicle stand-in keeps its own altitude and speed.
         /// </summary>
         public void GoToLocationAction(PointLatLng target, bool useDefaultRadius, float altitude, float airspeed, float radius)
         {
             var link = MainView.MavConnection;
             if (link == null || !link.IsConnected) return;
-            link.GoTo(target.Lat, target.Lng, altitude, useDefaultRadius ? DefaultLoiterRadius : radius);
+            link.GoTo(target.Lat, target.Lng, useDefaultRadius ? DefaultLoiterRadius : radius);
             Map.Invalidate();
         }
 
