@@ -45,7 +45,7 @@ namespace torsaFen.Forms
             Width = 1200;
             Height = 800;
             _dockMap = new DockMap();
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 760 };
+            var split = new SplitContainer { Dock = DockStyle.Fill };
             split.Panel1.Controls.Add(_dockMap);
             _side.Controls.Add(EditorPanel);
             _side.Controls.Add(ItemList);
