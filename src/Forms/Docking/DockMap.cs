@@ -120,9 +120,7 @@ namespace torsaFen.Forms.Docking
                 id = (ushort)command, lat = lat, lng = lng, alt = alt, frame = (byte)MavLinkNet.MavFrame.GlobalRelativeAlt,
                 p1 = (float)(p1 ?? d1), p2 = (float)(p2 ?? d2), p3 = (float)(p3 ?? d3), p4 = (float)(p4 ?? 0)
             };
-            int id = MainView.Mission.Add(tool == GdPlannerTools.FENCE_CIRCLE ? new GeoFence { Waypoint = wp } : new GenericMissionItem { Waypoint = wp });
-            Map.Invalidate();
-            return id;
+            return MainView.Mission.Add(tool == GdPlannerTools.FENCE_CIRCLE ? new GeoFence { Waypoint = wp } : new GenericMissionItem { Waypoint = wp });
         }
 
         /// <summary>
@@ -187,7 +185,7 @@ namespace torsaFen.Forms.Docking
             }
             if (path.Count > 1) g.DrawLines(Pens.Yellow, path.ToArray());
             if (_drawing.Count > 1) g.DrawLines(Pens.White, _drawing.Select(p => At(p.Lat, p.Lng)).ToArray());
-            foreach (var p in _drawing) g.FillRectangle(Brushes.White, At(p.Lat, p.Lng).X - 3, At(p.Lat, p.Lng).Y - 3, 6, 6);
+            foreach (var corner in _drawing.Select(p => At(p.Lat, p.Lng))) g.FillRectangle(Brushes.White, corner.X - 3, corner.Y - 3, 6, 6);
 
             var home = mission.HomePosition;
             if (home.lat != 0 || home.lng != 0)
