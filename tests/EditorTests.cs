@@ -56,7 +56,7 @@ namespace torsaFen.Tests
 
             Row<SingleRowComboBox>(rows).SelectedIndex = 0;
             Assert.False(panel.Visible);
-            Assert.Equal(new[] { 0f, 0f, 0f, 1f, 0f }, new[] { Wp(id).p1, Wp(id).p2, Wp(id).p3, (float)Wp(id).lat, (float)Wp(id).lng });
+            Assert.Equal(new[] { 0f, 0f, 0f, 0f, 0f }, new[] { Wp(id).p1, Wp(id).p2, Wp(id).p3, (float)Wp(id).lat, (float)Wp(id).lng });
             Assert.Equal(100, Wp(id).alt);
         }
 
@@ -137,6 +137,12 @@ namespace torsaFen.Tests
             Type(Box(rows, "Altitude"), 12);
             Press(rows, "Apply");
             Assert.Equal(new[] { 0f, 1f, 12f }, new[] { Wp(id).p1, Wp(id).p2, Wp(id).alt });
+
+            rows = UI_LandMode.GenerateControls(id, Wp(id), ref L);
+            Row<SingleRowCheckBox>(rows, 1).IsChecked = true;
+            Press(rows, "Cancel");
+            Row<SingleRowCheckBox>(rows, 1).IsChecked = true;
+            Assert.True(ApplyShown(rows));
         }
 
         [Fact]

@@ -70,6 +70,14 @@ namespace torsaFen.Tests
             Type(Box(rows, "Turnaround"), 400);
             Press(rows, "Cancel");
             Assert.Equal(new[] { 164, 0d }, new[] { Box(rows, "Spacing").Value, Box(rows, "Turnaround").Value });
+
+            Row<SingleRowComboBox>(rows).SelectedIndex = 0;
+            Type(Box(rows, "Sidelap"), 60);
+            Type(Box(rows, "Overlap"), 70);
+            Type(Box(rows, "Altitude Relative"), 200);
+            Press(rows, "Apply");
+            Assert.Equal(new[] { 117.5, 58.5 }, new[] { survey.Spacing, survey.TrigDist });
+            Assert.Equal(new[] { 385.5, 191.9 }, new[] { Box(rows, "Spacing").Value, Box(rows, "Trigger").Value }.Select(v => Math.Round(v, 1)));
         }
 
         [Fact]

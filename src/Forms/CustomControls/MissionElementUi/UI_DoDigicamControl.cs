@@ -156,7 +156,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                     // other actions set only p1 and keep the existing p2.
                     case var setcamtrigg when setcamtrigg.Equals(possibleActions[0]):
                         //Clear all params and reset lat long
-                        MainView.Mission.ModifyPosition(WaypointID, new Utilities.PointLatLngAlt(1, 0, 0), true, true);
+                        MainView.Mission.ModifyPosition(WaypointID, new Utilities.PointLatLngAlt(0, 0, 0), true, true);
                         MainView.Mission.ModifyParams(WaypointID, 0, 0, 0, 0);
                         break;
 

@@ -68,9 +68,11 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
 
             applyActionButton.OnCancelPressed += (sender, e) =>
             {
-                // Cancel resets only the altitude row; the checkboxes keep whatever was last
-                // chosen.
+                // Cancel resets the altitude row and both checkboxes to the values the panel was
+                // built with.
                 altitudeRow.Value = wp.alt;
+                landModeRow.IsChecked = wp.p1 == 1;
+                landAtTakeoff.IsChecked = wp.p2 == 1;
                 applyActionButton.Visible = false;
             };
 

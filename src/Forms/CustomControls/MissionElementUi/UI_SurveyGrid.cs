@@ -93,7 +93,9 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
             SingleRowCheckBox doCrossFlight = new SingleRowCheckBox(L.GetResourceValue("Cross pattern:"), L.GetResourceValue("Enable"), sGrid.DoCrosspattern);
 
 
-            // Create and wire the context menu for the altitude labels
+            // Create and wire the context menu for the altitude labels; a ref parameter can't be
+            // used in the handlers, so they translate through a copy.
+            LanguageProvider lang = L;
             ContextMenu altitudeContextMenu = new ContextMenu();
             // One context menu is shared by both altitude labels, so choosing a frame on either
             // label relabels both.
@@ -110,8 +112,8 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 sGrid.DoTerrainFollowing = false;
                 sGrid.frame = 0;
                 MainView.Mission.ModifyWaypointFrame(WaypointID, MavLinkNet.MavFrame.Global, false);
-                surveyAltitude.LabelText = sGrid.frame == 3 ? "Altitude Relative (m):" : sGrid.DoTerrainFollowing ? "Over Terrain (m):" : "Altitude Absolute (m):";
-                surveyAltitude2.LabelText = sGrid.frame == 3 ? "Altitude2 Relative (m):" : sGrid.DoTerrainFollowing ? "Over Terrain2 (m):" : "Altitude2 Absolute (m):";
+                surveyAltitude.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain (m):") : lang.GetResourceValue("Altitude Absolute (m):");
+                surveyAltitude2.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude2 Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain2 (m):") : lang.GetResourceValue("Altitude2 Absolute (m):");
                 surveyAltitudeRange.Height = sGrid.DoTerrainFollowing ? surveyAltitude.Height : 0;
             };
 
@@ -121,8 +123,8 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 sGrid.DoTerrainFollowing = false;
                 sGrid.frame = 3;
                 MainView.Mission.ModifyWaypointFrame(WaypointID, MavLinkNet.MavFrame.GlobalRelativeAlt, false);
-                surveyAltitude.LabelText = sGrid.frame == 3 ? "Altitude Relative (m):" : sGrid.DoTerrainFollowing ? "Over Terrain (m):" : "Altitude Absolute (m):";
-                surveyAltitude2.LabelText = sGrid.frame == 3 ? "Altitude2 Relative (m):" : sGrid.DoTerrainFollowing ? "Over Terrain2 (m):" : "Altitude2 Absolute (m):";
+                surveyAltitude.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain (m):") : lang.GetResourceValue("Altitude Absolute (m):");
+                surveyAltitude2.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude2 Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain2 (m):") : lang.GetResourceValue("Altitude2 Absolute (m):");
                 surveyAltitudeRange.Height = sGrid.DoTerrainFollowing ? surveyAltitude.Height : 0;
             };
 
@@ -133,8 +135,8 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 sGrid.DoTerrainFollowing = true;
                 sGrid.frame = 0;
                 MainView.Mission.ModifyWaypointFrame(WaypointID, MavLinkNet.MavFrame.Global, false);
-                surveyAltitude.LabelText = sGrid.frame == 3 ? "Altitude Relative (m):" : sGrid.DoTerrainFollowing ? "Over Terrain (m):" : "Altitude Absolute (m):";
-                surveyAltitude2.LabelText = sGrid.frame == 3 ? "Altitude2 Relative (m):" : sGrid.DoTerrainFollowing ? "Over Terrain2 (m):" : "Altitude2 Absolute (m):";
+                surveyAltitude.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain (m):") : lang.GetResourceValue("Altitude Absolute (m):");
+                surveyAltitude2.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude2 Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain2 (m):") : lang.GetResourceValue("Altitude2 Absolute (m):");
                 surveyAltitudeRange.Height = sGrid.DoTerrainFollowing ? surveyAltitude.Height : 0;
             };
 
