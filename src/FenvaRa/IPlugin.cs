@@ -1,6 +1,4 @@
 using DarkUI.Docking;
-using Localization;
-using System.Windows.Forms;
 
 namespace FenvaRa
 {

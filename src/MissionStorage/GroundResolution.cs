@@ -1,9 +1,4 @@
-using GMap.NET;
 using System;
-using System.Linq;
-using static torsaFen.MissionStorage.SurveyMissionItem;
-using torsaFen.MissionStorage;
-using System.Reflection.Emit;
 
 namespace torsaFen.MissionStorage
 {

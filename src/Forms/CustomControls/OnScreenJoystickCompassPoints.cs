@@ -1,13 +1,3 @@
-using System.Windows.Forms;
-using Newtonsoft.Json;
-using Utilities;
-using FenvaRa;
-using DarkUI.Docking;
-using System.Management;
-using System.Net.NetworkInformation;
-using System.Net.Http;
-
-
 namespace torsaFen.Forms.CustomControls
 {
     /// <summary>

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Forms;
 using Localization;
 using torsaFen.MissionStorage;
-using torsaFen.SeldaTra;
 
 namespace torsaFen.Forms.CustomControls.MissionElementUi
 {
