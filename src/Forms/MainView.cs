@@ -122,18 +122,18 @@ namespace torsaFen.Forms
             if (items.Count == 0) return;
             var item = items[0];
             var wp = item.Waypoint;
-            Control[] rows = item is SurveyMissionItem survey ? UI_SurveyGrid.GenerateControls(item.Id, survey, ref L) : wp.id switch
+            Control[] rows = item is SurveyMissionItem survey ? UI_SurveyGrid.GenerateControls(item.Id, survey, ref L) : (MAV_CMD)wp.id switch
             {
-                16 or 22 => UI_Waypoint.GenerateControls(items.Where(i => !(i is SurveyMissionItem) && (i.Waypoint.id == 16 || i.Waypoint.id == 22)).Select(i => i.Id).ToArray(), wp, ref L),
-                31 => UI_LoiterAltitude.GenerateControls(item.Id, wp, ref L),
-                21 => UI_LandMode.GenerateControls(item.Id, wp, ref L),
-                93 => UI_DelayTime.GenerateControls(item.Id, wp, ref L),
-                178 => UI_DoChangeSpeed.GenerateControls(item.Id, wp, ref L),
-                177 => UI_DoJump.GenerateControls(item.Id, wp, ref L),
-                206 => UI_DoSetCameraTrigger.GenerateControls(item.Id, wp, ref L),
-                203 => UI_DoDigicamControl.GenerateControls(item.Id, wp, ref L),
-                3000 => UI_VtolTransitionMode.GenerateControls(item.Id, wp, ref L),
-                >= 5001 and <= 5004 => UI_GeofenceMode.GenerateControls(item.Id, wp, ref L),
+                MAV_CMD.MAV_CMD_NAV_WAYPOINT or MAV_CMD.MAV_CMD_NAV_TAKEOFF => UI_Waypoint.GenerateControls(items.Where(i => !(i is SurveyMissionItem) && (i.Waypoint.id == (ushort)MAV_CMD.MAV_CMD_NAV_WAYPOINT || i.Waypoint.id == (ushort)MAV_CMD.MAV_CMD_NAV_TAKEOFF)).Select(i => i.Id).ToArray(), wp, ref L),
+                MAV_CMD.MAV_CMD_NAV_LOITER_TO_ALT => UI_LoiterAltitude.GenerateControls(item.Id, wp, ref L),
+                MAV_CMD.MAV_CMD_NAV_LAND => UI_LandMode.GenerateControls(item.Id, wp, ref L),
+                MAV_CMD.MAV_CMD_NAV_DELAY => UI_DelayTime.GenerateControls(item.Id, wp, ref L),
+                MAV_CMD.MAV_CMD_DO_CHANGE_SPEED => UI_DoChangeSpeed.GenerateControls(item.Id, wp, ref L),
+                MAV_CMD.MAV_CMD_DO_JUMP => UI_DoJump.GenerateControls(item.Id, wp, ref L),
+                MAV_CMD.MAV_CMD_DO_SET_CAM_TRIGG_DIST => UI_DoSetCameraTrigger.GenerateControls(item.Id, wp, ref L),
+                MAV_CMD.MAV_CMD_DO_DIGICAM_CONTROL => UI_DoDigicamControl.GenerateControls(item.Id, wp, ref L),
+                MAV_CMD.MAV_CMD_DO_VTOL_TRANSITION => UI_VtolTransitionMode.GenerateControls(item.Id, wp, ref L),
+                >= MAV_CMD.MAV_CMD_NAV_FENCE_POLYGON_VERTEX_INCLUSION and <= MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_EXCLUSION => UI_GeofenceMode.GenerateControls(item.Id, wp, ref L),
                 _ => UI_UnknownCommand.GenerateControls(item.Id, wp, ref L),
             };
             EditorPanel.Controls.AddRange(rows);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MavLinkNet;
 using Utilities;
+using static TorsaFenLib.DProtocolHelpers;
 
 namespace torsaFen.MissionStorage
 {
@@ -62,7 +63,7 @@ namespace torsaFen.MissionStorage
             var item = new GenericMissionItem
             {
                 Id = _nextId++,
-                Waypoint = new Locationwp { id = 16, lat = point.Lat, lng = point.Lng, alt = (float)point.Alt, frame = (byte)MavFrame.GlobalRelativeAlt }
+                Waypoint = new Locationwp { id = (ushort)MAV_CMD.MAV_CMD_NAV_WAYPOINT, lat = point.Lat, lng = point.Lng, alt = (float)point.Alt, frame = (byte)MavFrame.GlobalRelativeAlt }
             };
             Items.Insert(index < 0 ? Items.Count : index, item);
             _currentId = item.Id;
@@ -136,8 +137,10 @@ namespace torsaFen.MissionStorage
         /// <summary>Switches a fence between inclusion and exclusion, polygon or circle alike.</summary>
         public void ModifyFence(int id, bool exclusion) => Change(id, false, i =>
         {
-            bool circle = i.Waypoint.id == 5003 || i.Waypoint.id == 5004;
-            i.Waypoint.id = (ushort)((circle ? 5003 : 5001) + (exclusion ? 1 : 0));
+            bool circle = i.Waypoint.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_INCLUSION || i.Waypoint.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_EXCLUSION;
+            i.Waypoint.id = (ushort)(circle
+                ? exclusion ? MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_EXCLUSION : MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_INCLUSION
+                : exclusion ? MAV_CMD.MAV_CMD_NAV_FENCE_POLYGON_VERTEX_EXCLUSION : MAV_CMD.MAV_CMD_NAV_FENCE_POLYGON_VERTEX_INCLUSION);
         });
 
         /// <summary>Stores the fence record for the item.</summary>

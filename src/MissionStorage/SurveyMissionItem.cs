@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GMap.NET;
 using Utilities;
+using static TorsaFenLib.DProtocolHelpers;
 
 namespace torsaFen.MissionStorage
 {
@@ -83,17 +84,17 @@ namespace torsaFen.MissionStorage
             if (legs.Count == 0) return;
 
             byte itemFrame = DoTerrainFollowing ? TerrainFrame : (byte)frame;
-            void Add(ushort cmd, double[] at, double alt, float p1 = 0)
+            void Add(MAV_CMD cmd, double[] at, double alt, float p1 = 0)
             {
                 var ll = ToLatLng(at);
-                Grid.Add(new Locationwp { id = cmd, p1 = p1, lat = ll.Lat, lng = ll.Lng, alt = (float)alt, frame = itemFrame });
+                Grid.Add(new Locationwp { id = (ushort)cmd, p1 = p1, lat = ll.Lat, lng = ll.Lng, alt = (float)alt, frame = itemFrame });
             }
             void Calibrate(double[] at, double alt)
             {
                 if (!EnableCalibrationShapes || photo) return;
                 // A figure eight flown through the point, for the payload's IMU calibration.
                 foreach (var (x, y) in new[] { (1, 1), (1, -1), (-1, 1), (-1, -1), (0, 0) })
-                    Add(16, new[] { at[0] + x * CalibrationRadius, at[1] + y * CalibrationRadius }, alt);
+                    Add(MAV_CMD.MAV_CMD_NAV_WAYPOINT, new[] { at[0] + x * CalibrationRadius, at[1] + y * CalibrationRadius }, alt);
             }
 
             Calibrate(legs[0].From, legs[0].Alt);
@@ -102,12 +103,12 @@ namespace torsaFen.MissionStorage
                 double length = Distance(from, to);
                 double[] dir = { (to[0] - from[0]) / length, (to[1] - from[1]) / length };
                 double[] At(double d) => new[] { from[0] + dir[0] * d, from[1] + dir[1] * d };
-                if (Overshoot > 0) Add(16, At(-Overshoot), alt);
-                Add(16, from, alt);
-                if (photo) Add(206, from, alt, (float)TrigDist);
-                Add(16, to, alt);
-                if (photo) Add(206, to, alt, 0);
-                if (Overshoot > 0) Add(16, At(length + Overshoot), alt);
+                if (Overshoot > 0) Add(MAV_CMD.MAV_CMD_NAV_WAYPOINT, At(-Overshoot), alt);
+                Add(MAV_CMD.MAV_CMD_NAV_WAYPOINT, from, alt);
+                if (photo) Add(MAV_CMD.MAV_CMD_DO_SET_CAM_TRIGG_DIST, from, alt, (float)TrigDist);
+                Add(MAV_CMD.MAV_CMD_NAV_WAYPOINT, to, alt);
+                if (photo) Add(MAV_CMD.MAV_CMD_DO_SET_CAM_TRIGG_DIST, to, alt, 0);
+                if (Overshoot > 0) Add(MAV_CMD.MAV_CMD_NAV_WAYPOINT, At(length + Overshoot), alt);
 
                 if (CalculateFootPrints && photo && TrigDist > 0)
                 {
@@ -123,7 +124,7 @@ namespace torsaFen.MissionStorage
             }
             Calibrate(legs[legs.Count - 1].To, legs[legs.Count - 1].Alt);
 
-            var first = Grid.First(i => i.id == 16);
+            var first = Grid.First(i => i.id == (ushort)MAV_CMD.MAV_CMD_NAV_WAYPOINT);
             Waypoint.lat = first.lat;
             Waypoint.lng = first.lng;
             Waypoint.alt = (float)Altitude;

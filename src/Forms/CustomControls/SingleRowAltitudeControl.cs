@@ -13,7 +13,7 @@ namespace torsaFen.Forms.CustomControls
         public static Control[] GenerateControls(int[] WaypointIDs, Utilities.Locationwp wp, Action onChanged, ref LanguageProvider L)
         {
             var altitudeRow = new SingleRowTextBox(
-                wp.frame == 3 ? L.GetResourceValue("Altitude Relative (m):") : L.GetResourceValue("Altitude Absolute (m):"),
+                wp.frame == (byte)MavLinkNet.MavFrame.GlobalRelativeAlt ? L.GetResourceValue("Altitude Relative (m):") : L.GetResourceValue("Altitude Absolute (m):"),
                 wp.alt, -1000, 10000, 10);
             altitudeRow.OnValueChanged += (s, e) => onChanged();
             return new Control[] { altitudeRow };

@@ -9,6 +9,7 @@ using GMap.NET;
 using GMap.NET.WindowsForms;
 using torsaFen.MissionStorage;
 using Utilities;
+using static TorsaFenLib.DProtocolHelpers;
 
 namespace torsaFen.Forms.Docking
 {
@@ -85,7 +86,7 @@ namespace torsaFen.Forms.Docking
                         MainView.Mission.Add(survey);
                     }
                     else
-                        MainView.Mission.Add(new GeoFence { Points = polygon, Waypoint = new Locationwp { id = 5001, p1 = polygon.Count, lat = polygon[0].Lat, lng = polygon[0].Lng } });
+                        MainView.Mission.Add(new GeoFence { Points = polygon, Waypoint = new Locationwp { id = (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_POLYGON_VERTEX_INCLUSION, p1 = polygon.Count, lat = polygon[0].Lat, lng = polygon[0].Lng } });
                     break;
                 default:
                     AddWPToMap(p.Lat, p.Lng, NewItemAltitude, Tool, null, null, null, null);
@@ -100,20 +101,20 @@ namespace torsaFen.Forms.Docking
         /// </summary>
         public int AddWPToMap(double lat, double lng, int alt, GdPlannerTools tool, double? p1, double? p2, double? p3, double? p4)
         {
-            (int command, float d1, float d2, float d3) = tool switch
+            (MAV_CMD command, float d1, float d2, float d3) = tool switch
             {
-                GdPlannerTools.TAKEOFF => (22, 0f, 0f, 0f),
-                GdPlannerTools.LOITER => (19, 60f, 0f, DefaultLoiterRadius),
-                GdPlannerTools.LOITER_ALT => (31, 0f, DefaultLoiterRadius, 0f),
-                GdPlannerTools.LAND => (21, 0f, 0f, 0f),
-                GdPlannerTools.DELAY => (93, 10f, 0f, 0f),
-                GdPlannerTools.CHANGE_SPEED => (178, 0f, 15f, 0f),
-                GdPlannerTools.DO_JUMP => (177, 0f, 1f, 0f),
-                GdPlannerTools.CAM_TRIGGER => (206, 20f, 0f, 0f),
-                GdPlannerTools.DIGICAM => (203, 0f, 0f, 0f),
-                GdPlannerTools.VTOL_TRANSITION => (3000, 4f, 0f, 0f),
-                GdPlannerTools.FENCE_CIRCLE => (5003, DefaultLoiterRadius, 0f, 0f),
-                _ => (16, 0f, 0f, 0f),
+                GdPlannerTools.TAKEOFF => (MAV_CMD.MAV_CMD_NAV_TAKEOFF, 0f, 0f, 0f),
+                GdPlannerTools.LOITER => (MAV_CMD.MAV_CMD_NAV_LOITER_TIME, 60f, 0f, DefaultLoiterRadius),
+                GdPlannerTools.LOITER_ALT => (MAV_CMD.MAV_CMD_NAV_LOITER_TO_ALT, 0f, DefaultLoiterRadius, 0f),
+                GdPlannerTools.LAND => (MAV_CMD.MAV_CMD_NAV_LAND, 0f, 0f, 0f),
+                GdPlannerTools.DELAY => (MAV_CMD.MAV_CMD_NAV_DELAY, 10f, 0f, 0f),
+                GdPlannerTools.CHANGE_SPEED => (MAV_CMD.MAV_CMD_DO_CHANGE_SPEED, 0f, 15f, 0f),
+                GdPlannerTools.DO_JUMP => (MAV_CMD.MAV_CMD_DO_JUMP, 0f, 1f, 0f),
+                GdPlannerTools.CAM_TRIGGER => (MAV_CMD.MAV_CMD_DO_SET_CAM_TRIGG_DIST, 20f, 0f, 0f),
+                GdPlannerTools.DIGICAM => (MAV_CMD.MAV_CMD_DO_DIGICAM_CONTROL, 0f, 0f, 0f),
+                GdPlannerTools.VTOL_TRANSITION => (MAV_CMD.MAV_CMD_DO_VTOL_TRANSITION, 4f, 0f, 0f),
+                GdPlannerTools.FENCE_CIRCLE => (MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_INCLUSION, DefaultLoiterRadius, 0f, 0f),
+                _ => (MAV_CMD.MAV_CMD_NAV_WAYPOINT, 0f, 0f, 0f),
             };
             var wp = new Locationwp
             {
@@ -150,8 +151,8 @@ namespace torsaFen.Forms.Docking
             foreach (var fence in mission.Fences)
             {
                 var w = fence.Waypoint;
-                using var pen = new Pen(w.id == 5002 || w.id == 5004 ? Color.OrangeRed : Color.LimeGreen, 2) { DashStyle = fence.active ? DashStyle.Solid : DashStyle.Dash };
-                if (w.id >= 5003)
+                using var pen = new Pen(w.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_POLYGON_VERTEX_EXCLUSION || w.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_EXCLUSION ? Color.OrangeRed : Color.LimeGreen, 2) { DashStyle = fence.active ? DashStyle.Solid : DashStyle.Dash };
+                if (w.id >= (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_INCLUSION)
                 {
                     float r = Pixels(w.lat, w.lng, w.p1);
                     var c = At(w.lat, w.lng);
@@ -171,7 +172,7 @@ namespace torsaFen.Forms.Docking
                     if (survey.Polygon.Count > 1) g.DrawPolygon(Pens.White, survey.Polygon.Select(p => At(p.Lat, p.Lng)).ToArray());
                     foreach (var footprint in survey.Footprints)
                         g.DrawPolygon(Pens.LightSkyBlue, footprint.Select(p => At(p.Lat, p.Lng)).ToArray());
-                    path.AddRange(survey.Grid.Where(i => i.id == 16).Select(i => At(i.lat, i.lng)));
+                    path.AddRange(survey.Grid.Where(i => i.id == (ushort)MAV_CMD.MAV_CMD_NAV_WAYPOINT).Select(i => At(i.lat, i.lng)));
                 }
                 else if (w.id < 100 && (w.lat != 0 || w.lng != 0))
                     path.Add(At(w.lat, w.lng));

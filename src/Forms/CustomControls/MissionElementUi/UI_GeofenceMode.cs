@@ -3,20 +3,21 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using torsaFen.MissionStorage;
 using Localization;
+using static TorsaFenLib.DProtocolHelpers;
 
 namespace torsaFen.Forms.CustomControls.MissionElementUi
 {
     public static class UI_GeofenceMode
     {
         /// <summary>
-        /// Builds the fence rows. Item ids 5002 and 5004 count as exclusion fences, and ids 5003
-        /// and 5004 also get the radius and centre rows.
+        /// Builds the fence rows. Polygon and circle exclusion items count as exclusion fences, and
+        /// circle fences also get the radius and centre rows.
         /// </summary>
         public static Control[] GenerateControls(int WaypointID, Utilities.Locationwp wp, ref LanguageProvider L)
         {
             List<Control> mel = new();
 
-            var geofenceModeRow = new SingleRowCheckBox(L.GetResourceValue("Fence rule:"), L.GetResourceValue("EXCLUSION"), wp.id == 5002 || wp.id == 5004 ? true : false);
+            var geofenceModeRow = new SingleRowCheckBox(L.GetResourceValue("Fence rule:"), L.GetResourceValue("EXCLUSION"), wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_POLYGON_VERTEX_EXCLUSION || wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_EXCLUSION ? true : false);
             geofenceModeRow.Enabled = !MainView.MissionLocked;
             // A change made while the mission is locked is reverted to the checkbox state from
             // wp.id instead of being written.
@@ -28,7 +29,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 }
                 else
                 {
-                    geofenceModeRow.IsChecked = wp.id == 5002 || wp.id == 5004 ? true : false;
+                    geofenceModeRow.IsChecked = wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_POLYGON_VERTEX_EXCLUSION || wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_EXCLUSION ? true : false;
                 }
             };
 
@@ -79,7 +80,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 };
                 mel.Add(geofenceAltitudeUpper);
 
-                if (gf.Waypoint.id == 5004 || gf.Waypoint.id == 5003)
+                if (gf.Waypoint.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_EXCLUSION || gf.Waypoint.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_INCLUSION)
                 {
                     // The loiter button is added only when the fence is inactive. It is enabled
                     // only while the mission is locked, and it does nothing without a live

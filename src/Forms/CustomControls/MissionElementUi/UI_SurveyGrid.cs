@@ -37,10 +37,10 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
             // Frame 3 is relative altitude. Any other frame is labelled by the terrain-following
             // flag, as either over-terrain or absolute.
             SingleRowTextBox surveyAltitude = new SingleRowTextBox(
-                sGrid.frame == 3 ? L.GetResourceValue("Altitude Relative (m):") : sGrid.DoTerrainFollowing ? L.GetResourceValue("Over Terrain (m):") : L.GetResourceValue("Altitude Absolute (m):"), (float)sGrid.Altitude, 20f, float.MaxValue, 10f);
+                sGrid.frame == (int)MavLinkNet.MavFrame.GlobalRelativeAlt ? L.GetResourceValue("Altitude Relative (m):") : sGrid.DoTerrainFollowing ? L.GetResourceValue("Over Terrain (m):") : L.GetResourceValue("Altitude Absolute (m):"), (float)sGrid.Altitude, 20f, float.MaxValue, 10f);
 
             SingleRowTextBox surveyAltitude2 = new SingleRowTextBox(
-                sGrid.frame == 3 ? L.GetResourceValue("Altitude2 Relative (m):") : sGrid.DoTerrainFollowing ? L.GetResourceValue("Over Terrain2 (m):") : L.GetResourceValue("Altitude2 Absolute (m):"), (float)sGrid.Altitude2, 20f, float.MaxValue, 10f);
+                sGrid.frame == (int)MavLinkNet.MavFrame.GlobalRelativeAlt ? L.GetResourceValue("Altitude2 Relative (m):") : sGrid.DoTerrainFollowing ? L.GetResourceValue("Over Terrain2 (m):") : L.GetResourceValue("Altitude2 Absolute (m):"), (float)sGrid.Altitude2, 20f, float.MaxValue, 10f);
             // The second altitude is hidden by zero height rather than Visible, and is only sized
             // in when cross pattern is on.
             surveyAltitude2.Height = sGrid.DoCrosspattern ? surveyAltitude.Height : 0;
@@ -108,10 +108,10 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
             absoluteItem.Click += (s, e) =>
             {
                 sGrid.DoTerrainFollowing = false;
-                sGrid.frame = 0;
+                sGrid.frame = (int)MavLinkNet.MavFrame.Global;
                 MainView.Mission.ModifyWaypointFrame(WaypointID, MavLinkNet.MavFrame.Global, false);
-                surveyAltitude.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain (m):") : lang.GetResourceValue("Altitude Absolute (m):");
-                surveyAltitude2.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude2 Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain2 (m):") : lang.GetResourceValue("Altitude2 Absolute (m):");
+                surveyAltitude.LabelText = sGrid.frame == (int)MavLinkNet.MavFrame.GlobalRelativeAlt ? lang.GetResourceValue("Altitude Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain (m):") : lang.GetResourceValue("Altitude Absolute (m):");
+                surveyAltitude2.LabelText = sGrid.frame == (int)MavLinkNet.MavFrame.GlobalRelativeAlt ? lang.GetResourceValue("Altitude2 Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain2 (m):") : lang.GetResourceValue("Altitude2 Absolute (m):");
                 surveyAltitudeRange.Height = sGrid.DoTerrainFollowing ? surveyAltitude.Height : 0;
             };
 
@@ -119,10 +119,10 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
             relativeItem.Click += (s, e) =>
             {
                 sGrid.DoTerrainFollowing = false;
-                sGrid.frame = 3;
+                sGrid.frame = (int)MavLinkNet.MavFrame.GlobalRelativeAlt;
                 MainView.Mission.ModifyWaypointFrame(WaypointID, MavLinkNet.MavFrame.GlobalRelativeAlt, false);
-                surveyAltitude.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain (m):") : lang.GetResourceValue("Altitude Absolute (m):");
-                surveyAltitude2.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude2 Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain2 (m):") : lang.GetResourceValue("Altitude2 Absolute (m):");
+                surveyAltitude.LabelText = sGrid.frame == (int)MavLinkNet.MavFrame.GlobalRelativeAlt ? lang.GetResourceValue("Altitude Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain (m):") : lang.GetResourceValue("Altitude Absolute (m):");
+                surveyAltitude2.LabelText = sGrid.frame == (int)MavLinkNet.MavFrame.GlobalRelativeAlt ? lang.GetResourceValue("Altitude2 Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain2 (m):") : lang.GetResourceValue("Altitude2 Absolute (m):");
                 surveyAltitudeRange.Height = sGrid.DoTerrainFollowing ? surveyAltitude.Height : 0;
             };
 
@@ -131,10 +131,10 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
             terrainItem.Click += (s, e) =>
             {
                 sGrid.DoTerrainFollowing = true;
-                sGrid.frame = 0;
+                sGrid.frame = (int)MavLinkNet.MavFrame.Global;
                 MainView.Mission.ModifyWaypointFrame(WaypointID, MavLinkNet.MavFrame.Global, false);
-                surveyAltitude.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain (m):") : lang.GetResourceValue("Altitude Absolute (m):");
-                surveyAltitude2.LabelText = sGrid.frame == 3 ? lang.GetResourceValue("Altitude2 Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain2 (m):") : lang.GetResourceValue("Altitude2 Absolute (m):");
+                surveyAltitude.LabelText = sGrid.frame == (int)MavLinkNet.MavFrame.GlobalRelativeAlt ? lang.GetResourceValue("Altitude Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain (m):") : lang.GetResourceValue("Altitude Absolute (m):");
+                surveyAltitude2.LabelText = sGrid.frame == (int)MavLinkNet.MavFrame.GlobalRelativeAlt ? lang.GetResourceValue("Altitude2 Relative (m):") : sGrid.DoTerrainFollowing ? lang.GetResourceValue("Over Terrain2 (m):") : lang.GetResourceValue("Altitude2 Absolute (m):");
                 surveyAltitudeRange.Height = sGrid.DoTerrainFollowing ? surveyAltitude.Height : 0;
             };
 
