@@ -49,7 +49,7 @@ namespace torsaFen.MissionStorage
             // direction of turns
             double sign = clockwiseTurn ? 1 : -1;
 
-            var mavHome = new Utilities.PointLatLngAlt(homeLocation.Lat, homeLocation.Lng, 0);
+            var mavHome = new PointLatLngAlt(homeLocation.Lat, homeLocation.Lng, 0);
             var heading = takeoffLandBearing_deg;
 
             // Takeoff point 150 m out on the takeoff bearing at 35 m, the height the glide and
@@ -110,7 +110,7 @@ namespace torsaFen.MissionStorage
             PointLatLngAlt mavtakeoff = mavHome.newpos(land_heading, fly_in_seg_length, climb);
             // Each point is inserted before the landing item, so later insertions are flown before
             // earlier ones.
-            int land_ind = _mission.InsertWaypointBefore(mavtakeoff);
+            _mission.InsertWaypointBefore(mavtakeoff);
 
             land_heading -= 0 * sign;
             fly_in_seg_length = 50;
@@ -118,7 +118,7 @@ namespace torsaFen.MissionStorage
             // Positive climb here is height gained moving away from home, which the aircraft loses
             // when it flies this leg inbound.
             mavtakeoff = mavtakeoff.newpos(land_heading, fly_in_seg_length, climb);
-            int id2 = _mission.InsertWaypointBefore(mavtakeoff);
+            _mission.InsertWaypointBefore(mavtakeoff);
 
             // set course for the approach turn
             fly_in_seg_length = (fly_in_distance * Math.PI) / number_of_fly_in_segments;
@@ -134,7 +134,7 @@ namespace torsaFen.MissionStorage
                     land_heading -= ((Math.PI / number_of_fly_in_segments) * 57.29577951308232) * sign;
 
                 mavtakeoff = mavtakeoff.newpos(land_heading, fly_in_seg_length, climb);
-                id = _mission.InsertWaypointBefore(mavtakeoff);
+                _mission.InsertWaypointBefore(mavtakeoff);
             }
         }
     }

@@ -17,7 +17,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
         {
             List<Control> mel = new();
 
-            var geofenceModeRow = new SingleRowCheckBox(L.GetResourceValue("Fence rule:"), L.GetResourceValue("EXCLUSION"), wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_POLYGON_VERTEX_EXCLUSION || wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_EXCLUSION ? true : false);
+            var geofenceModeRow = new SingleRowCheckBox(L.GetResourceValue("Fence rule:"), L.GetResourceValue("EXCLUSION"), wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_POLYGON_VERTEX_EXCLUSION || wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_EXCLUSION);
             geofenceModeRow.Enabled = !MainView.MissionLocked;
             // A change made while the mission is locked is reverted to the checkbox state from
             // wp.id instead of being written.
@@ -29,7 +29,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 }
                 else
                 {
-                    geofenceModeRow.IsChecked = wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_POLYGON_VERTEX_EXCLUSION || wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_EXCLUSION ? true : false;
+                    geofenceModeRow.IsChecked = wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_POLYGON_VERTEX_EXCLUSION || wp.id == (ushort)MAV_CMD.MAV_CMD_NAV_FENCE_CIRCLE_EXCLUSION;
                 }
             };
 

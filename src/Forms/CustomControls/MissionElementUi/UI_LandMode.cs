@@ -20,8 +20,8 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 Visible = false
             };
 
-            var landModeRow = new SingleRowCheckBox(L.GetResourceValue("Continue mission?"), "", wp.p1 == 1 ? true : false);
-            var landAtTakeoff = new SingleRowCheckBox(L.GetResourceValue("Land at Takeoff"), "", wp.p2 == 1 ? true : false);
+            var landModeRow = new SingleRowCheckBox(L.GetResourceValue("Continue mission?"), "", wp.p1 == 1);
+            var landAtTakeoff = new SingleRowCheckBox(L.GetResourceValue("Land at Takeoff"), "", wp.p2 == 1);
 
             var setBtn = new SingleRowButton(L.GetResourceValue("Set at UAV position"));
 

@@ -273,7 +273,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 // payload type.
                 toggleFieldVisibility();
 
-                if (sGrid.Camera.payloadType == torsaFen.MissionStorage.PhotoCamera.PayloadType.PhotoCamera)
+                if (sGrid.Camera.payloadType == PhotoCamera.PayloadType.PhotoCamera)
                 {
                     sGrid.CalculateFootPrints = footprintDrawRow.IsChecked;
                     sGrid.DoCrosspattern = doCrossFlight.IsChecked;
@@ -390,7 +390,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
             SingleRowButtonApplyCancel applyActionButton = new SingleRowButtonApplyCancel(L.GetResourceValue("Apply"), L.GetResourceValue("Cancel"), true, true) { Name = "ApplyButton", Visible = false };
 
 
-            Control[] altitudeRowControls = SingleRowAltitudeControl.GenerateControls(new int[] { WaypointID }, wp, new Action(() => applyActionButton.Visible = true), ref L);
+            Control[] altitudeRowControls = SingleRowAltitudeControl.GenerateControls(new int[] { WaypointID }, wp, () => applyActionButton.Visible = true, ref L);
 
             // The editable altitude box is the last control from SingleRowAltitudeControl.
             SingleRowTextBox altitudeRow = altitudeRowControls[altitudeRowControls.Length - 1] as SingleRowTextBox;
@@ -508,10 +508,10 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
             List<Control> UiControls = new List<Control>();
 
             SingleRowButtonApplyCancel applyActionButton = new SingleRowButtonApplyCancel(L.GetResourceValue("Apply"), L.GetResourceValue("Cancel"),true,true) { Name = "ApplyButton", Visible = false };
-            Control[] altitudeRowControls = SingleRowAltitudeControl.GenerateControls(WaypointID, wp, new Action(() =>
+            Control[] altitudeRowControls = SingleRowAltitudeControl.GenerateControls(WaypointID, wp, () =>
             {
                 applyActionButton.Visible = true;
-            }), ref L);
+            }, ref L);
             SingleRowTextBox altitudeRow = altitudeRowControls[altitudeRowControls.Length - 1] as SingleRowTextBox;
 
             applyActionButton.OnApplyPressed += (s, e) =>
