@@ -107,18 +107,18 @@ namespace torsaFen.MissionStorage
             fly_in_seg_length = 210;
             climb = 35;
 
-            PointLatLngAlt mavtakeoff = mavHome.newpos(land_heading, fly_in_seg_length, climb);
+            PointLatLngAlt approach_point = mavHome.newpos(land_heading, fly_in_seg_length, climb);
             // Each point is inserted before the landing item, so later insertions are flown before
             // earlier ones.
-            _mission.InsertWaypointBefore(mavtakeoff);
+            _mission.InsertWaypointBefore(approach_point);
 
             land_heading -= 0 * sign;
             fly_in_seg_length = 50;
             climb = 1;
             // Positive climb here is height gained moving away from home, which the aircraft loses
             // when it flies this leg inbound.
-            mavtakeoff = mavtakeoff.newpos(land_heading, fly_in_seg_length, climb);
-            _mission.InsertWaypointBefore(mavtakeoff);
+            approach_point = approach_point.newpos(land_heading, fly_in_seg_length, climb);
+            _mission.InsertWaypointBefore(approach_point);
 
             // set course for the approach turn
             fly_in_seg_length = (fly_in_distance * Math.PI) / number_of_fly_in_segments;
@@ -133,8 +133,8 @@ namespace torsaFen.MissionStorage
                 else
                     land_heading -= ((Math.PI / number_of_fly_in_segments) * 57.29577951308232) * sign;
 
-                mavtakeoff = mavtakeoff.newpos(land_heading, fly_in_seg_length, climb);
-                _mission.InsertWaypointBefore(mavtakeoff);
+                approach_point = approach_point.newpos(land_heading, fly_in_seg_length, climb);
+                _mission.InsertWaypointBefore(approach_point);
             }
         }
     }

@@ -397,15 +397,15 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
 
             SingleRowTextBox latitudeRow = new SingleRowTextBox(L.GetResourceValue("Latitude:"), (float)wp.lat, float.MinValue, float.MaxValue, 1f);
             SingleRowTextBox longitudeRow = new SingleRowTextBox(L.GetResourceValue("Longitude:"), (float)wp.lng, float.MinValue, float.MaxValue, 1f);
-            SingleRowTextBox holdParam1Row = new SingleRowTextBox(L.GetResourceValue("Parameter 1:"), wp.p1, float.MinValue, float.MaxValue, 1f);
-            SingleRowTextBox holdParam2Row = new SingleRowTextBox(L.GetResourceValue("Parameter 2:"), wp.p2, float.MinValue, float.MaxValue, 1f);
-            SingleRowTextBox holdParam3Row = new SingleRowTextBox(L.GetResourceValue("Parameter 3:"), wp.p3, float.MinValue, float.MaxValue, 1f);
-            SingleRowTextBox holdParam4Row = new SingleRowTextBox(L.GetResourceValue("Parameter 4:"), wp.p4, float.MinValue, float.MaxValue, 1f);
+            SingleRowTextBox param1Row = new SingleRowTextBox(L.GetResourceValue("Parameter 1:"), wp.p1, float.MinValue, float.MaxValue, 1f);
+            SingleRowTextBox param2Row = new SingleRowTextBox(L.GetResourceValue("Parameter 2:"), wp.p2, float.MinValue, float.MaxValue, 1f);
+            SingleRowTextBox param3Row = new SingleRowTextBox(L.GetResourceValue("Parameter 3:"), wp.p3, float.MinValue, float.MaxValue, 1f);
+            SingleRowTextBox param4Row = new SingleRowTextBox(L.GetResourceValue("Parameter 4:"), wp.p4, float.MinValue, float.MaxValue, 1f);
 
-            holdParam1Row.OnValueChanged += (s, e) => { applyActionButton.Visible = true; };
-            holdParam2Row.OnValueChanged += (s, e) => { applyActionButton.Visible = true; };
-            holdParam3Row.OnValueChanged += (s, e) => { applyActionButton.Visible = true; };
-            holdParam4Row.OnValueChanged += (s, e) => { applyActionButton.Visible = true; };
+            param1Row.OnValueChanged += (s, e) => { applyActionButton.Visible = true; };
+            param2Row.OnValueChanged += (s, e) => { applyActionButton.Visible = true; };
+            param3Row.OnValueChanged += (s, e) => { applyActionButton.Visible = true; };
+            param4Row.OnValueChanged += (s, e) => { applyActionButton.Visible = true; };
 
             latitudeRow.OnValueChanged += (s, e) => { applyActionButton.Visible = true; };
             longitudeRow.OnValueChanged += (s, e) => { applyActionButton.Visible = true; };
@@ -415,7 +415,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
             {
                 // Parameters are written before the position. Altitude comes from the shared
                 // altitude row.
-                MainView.Mission.ModifyParams(WaypointID, (float)holdParam1Row.Value, (float)holdParam2Row.Value, (float)holdParam3Row.Value, (float)holdParam4Row.Value, true);
+                MainView.Mission.ModifyParams(WaypointID, (float)param1Row.Value, (float)param2Row.Value, (float)param3Row.Value, (float)param4Row.Value, true);
                 Utilities.PointLatLngAlt position = new Utilities.PointLatLngAlt(latitudeRow.Value, longitudeRow.Value, altitudeRow.Value);
                 MainView.Mission.ModifyPosition(WaypointID, position);
 
@@ -427,10 +427,10 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
                 altitudeRow.Value = wp.alt;
                 latitudeRow.Value = (float)wp.lat;
                 longitudeRow.Value = (float)wp.lng;
-                holdParam1Row.Value = wp.p1;
-                holdParam2Row.Value = wp.p2;
-                holdParam3Row.Value = wp.p3;
-                holdParam4Row.Value = wp.p4;
+                param1Row.Value = wp.p1;
+                param2Row.Value = wp.p2;
+                param3Row.Value = wp.p3;
+                param4Row.Value = wp.p4;
 
                 applyActionButton.Visible = false;
             };
@@ -439,10 +439,10 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
             // Controls Z ordering
             UiControls.Add(applyActionButton);
 
-            UiControls.Add(holdParam4Row);
-            UiControls.Add(holdParam3Row);
-            UiControls.Add(holdParam2Row);
-            UiControls.Add(holdParam1Row);
+            UiControls.Add(param4Row);
+            UiControls.Add(param3Row);
+            UiControls.Add(param2Row);
+            UiControls.Add(param1Row);
 
             UiControls.Add(longitudeRow);
             UiControls.Add(latitudeRow);
@@ -529,7 +529,7 @@ namespace torsaFen.Forms.CustomControls.MissionElementUi
             };
 
 
-            // Wap point UI controls
+            // Waypoint UI controls
             UiControls.Add(applyActionButton);
             UiControls.AddRange(altitudeRowControls);
 
