@@ -30,7 +30,7 @@ namespace torsaFen.MissionStorage
         public double Overshoot = 20;
         public double terrain_follow_alt_range_m = 10;
         public int LaneSeparation;
-        public int frame = 3;
+        public int frame = (int)MavLinkNet.MavFrame.GlobalRelativeAlt;
         public bool DoCrosspattern, CalculateFootPrints, EnableCalibrationShapes, DoTerrainFollowing, StartFromEnd;
 
         /// <summary>The generated items: lane waypoints and camera trigger commands.</summary>
